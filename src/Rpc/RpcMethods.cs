@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Brarovo.Front.Api.PrideNix.Enums;
 using Brarovo.Front.Api.PrideNix.Extension;
-using Brarovo.Front.Api.PrideNix.Model;
 using Brarovo.Front.Api.PrideNix.Resources;
 using Brarovo.Front.Api.PrideNix.Rpc.Models;
 using Brarovo.Front.Api.PrideNix.Services;
