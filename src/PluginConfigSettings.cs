@@ -37,5 +37,11 @@ namespace Brarovo.Front.Api.PrideNix
         
         //Идентификатор скидки, который будет накладываться на заказы с внешних площадок
         public static Guid DiscountIdForExternalDeliveryOrder => Settings.Default.DiscountIdForExternalDeliveryOrder;
+
+        public static string BrarovoApiAddress => Settings.Default.BrarovoApiAddress;
+
+        public static string BrarovoApiLogin => Settings.Default.BrarovoApiLogin;
+
+        public static string BrarovoApiPassword => Settings.Default.BrarovoApiPassword;
     }
 }

@@ -102,5 +102,32 @@ namespace Brarovo.Front.Api.PrideNix.Properties {
                 return ((int)(this["MinQuantityBeforeSoldOut"]));
             }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string BrarovoApiAddress {
+            get {
+                return ((string)(this["BrarovoApiAddress"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string BrarovoApiLogin {
+            get {
+                return ((string)(this["BrarovoApiLogin"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string BrarovoApiPassword {
+            get {
+                return ((string)(this["BrarovoApiPassword"]));
+            }
+        }
     }
 }
