@@ -23,6 +23,15 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
 
         private System.Net.WebSockets.WebSocket _socket;
 
+        /// <summary>
+        /// A method name that MethodType does not know leaves the message's type None, so the
+        /// request is still answered "error".
+        /// </summary>
+        private static readonly JsonSerializerSettings UnknownMethodAsNone = new JsonSerializerSettings
+        {
+            Error = (sender, args) => args.ErrorContext.Handled = Equals(args.ErrorContext.Member, "method")
+        };
+
         public void Start(object sender = null, ConnectionEventArgs e = null)
         {
             _log.StartMethod();
@@ -50,7 +59,7 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
 
                     string responseJson = Encoding.UTF8.GetString(buffer, 0, receiveResult.Count);
                     _log.DebugInfo("responseJson is", responseJson);
-                    var message = JsonConvert.DeserializeObject<ResponseMessage>(responseJson);
+                    var message = JsonConvert.DeserializeObject<ResponseMessage>(responseJson, UnknownMethodAsNone);
 
                     _log.DebugInfo($"Received message: {message.Type}");
                     var rpcRequest = await HandleMessageAsync(message, rpcMethods);

@@ -13,7 +13,7 @@ namespace Brarovo.Front.Api.PrideNix.Rpc.Models
         public string Jsonrpc { get; set; }
 
         [JsonProperty("method")]
-        public MethodType Type { get; set; }
+        public MethodType Type { get; set; } = MethodType.None;
         
         [JsonProperty("id")]
         public string Id { get; set; }
