@@ -46,7 +46,7 @@ namespace Brarovo.Front.Api.PrideNix
                 _disposables.Add(PluginContext.Notifications.CashChequePrinting.Subscribe(CashChequePrintHelper.OnPrinting));
                 _disposables.Add(DeliveryOrderHandler.Subscription);
 
-                PluginContext.Operations.AddNotificationMessage(Language.PluginStarted, PluginConfigSettings.PluginName);
+                PluginContext.Operations.AddNotificationMessage(string.Format(Language.PluginStarted, ThisAssembly.AssemblyInformationalVersion), PluginConfigSettings.PluginName);
 
                 _log.FinishMethod();
             }
