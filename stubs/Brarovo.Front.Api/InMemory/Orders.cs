@@ -81,8 +81,6 @@ namespace Brarovo.Front.Api.InMemory
         /// <summary>Tips; they count neither in ResultSum nor against it.</summary>
         public IReadOnlyList<DonationItem> Donations => DonationList;
 
-        public IReadOnlyDictionary<string, string> ExternalDataByKey => ExternalData;
-
         /// <summary>The items not deleted.</summary>
         public decimal FullSum => ItemList.Where(i => !i.Deleted).Sum(i => i.ResultSum);
 
