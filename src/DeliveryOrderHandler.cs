@@ -126,7 +126,7 @@ namespace Brarovo.Front.Api.PrideNix
 
                 var address = order.Address;
                 // With nothing to parse, the order keeps the placeholder street.
-                if (string.IsNullOrWhiteSpace(address.AdditionalInfo.Trim()))
+                if (string.IsNullOrWhiteSpace(address.AdditionalInfo))
                 {
                     PluginContext.Log.Info($"Delivery order #{order.Number} additional info IsNullOrWhiteSpace: {address.AdditionalInfo}");
                     return;
@@ -143,10 +143,11 @@ namespace Brarovo.Front.Api.PrideNix
                 
                 PluginContext.Log.Info($"Order #{order.Number} address from additional info: {substringAddress}");
 
-                // The city part is everything before the first occurrence of the house number. For
-                // "Springfield Main St 12" with House "12" it is "Springfield Main St ". If the
-                // house is not found, Substring throws and the address stays unchanged.
-                string substringCityName = substringAddress.Substring(0, substringAddress.IndexOf(house));
+                // The city part is everything before the last occurrence of the house number, which
+                // ends the address. For "Springfield 5th Avenue 5" with House "5" it is
+                // "Springfield 5th Avenue ". If the house is not found, Substring throws and the
+                // address stays unchanged.
+                string substringCityName = substringAddress.Substring(0, substringAddress.LastIndexOf(house));
 
                 // The first city whose name occurs anywhere in the prefix. When several names
                 // overlap, the order GetCities returns decides.
@@ -250,18 +251,18 @@ namespace Brarovo.Front.Api.PrideNix
             if (city == null)
             {
                 city = orderAddress.Street.City;
-                // With no known city, the first word is treated as the city and removed. For
-                // "Oldtown Main St " this gives "Main St", and the city stays as the order's
-                // current one.
-                streetName = substringAddress.Replace(
-                        substringAddress.Split(' ').First(), "")
+                // With no known city, the first word is treated as the city and removed, and only
+                // it. For "Oldtown Main St " this gives "Main St", and the city stays as the
+                // order's current one.
+                streetName = (substringAddress.Trim().Split(new[] { ' ' }, 2).ElementAtOrDefault(1) ?? "")
                     .Trim();
             }
             //Иначе просто убираем его
             else
             {
-                // For "Springfield Main St " with city "Springfield" this gives "Main St".
-                streetName = substringAddress.Replace(city.Name, "").Trim();
+                // Only the city's first occurrence is removed. For "Springfield Springfield Road "
+                // with city "Springfield" this gives "Springfield Road".
+                streetName = substringAddress.Remove(substringAddress.IndexOf(city.Name, StringComparison.Ordinal), city.Name.Length).Trim();
             }
 
             //Убираем плохие символы

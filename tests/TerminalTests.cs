@@ -117,6 +117,8 @@ namespace Brarovo.Front.Api.PrideNix.Tests
         [InlineData("Shelbyville Birch Lane 5", "5", "Shelbyville", "Birch Lane", "")]
         [InlineData("Oldtown Cedar Road 9", "9", "Springfield", "Cedar Road", "")]
         [InlineData("Ring twice\nSpringfield Pine Way 3", "3", "Springfield", "Pine Way", "Ring twice\n")]
+        [InlineData("Springfield Springfield Road 4", "4", "Springfield", "Springfield Road", "")] // the city in the street's name
+        [InlineData("Springfield 5th Avenue 5", "5", "Springfield", "5th Avenue", "")]          // the house number in the street's name
         public void CourierOrderAddressLine_GivesCityAndStreet(string line, string house, string city, string street, string info)
         {
             var address = AddDeliveryOrder(Ids.PlaceholderStreet, house, line).Address;
