@@ -62,6 +62,12 @@ namespace Brarovo.Front.Api.PrideNix.Tests
             _f.Azores.WaitForLine(from, l => l.StartsWith("plug-in connected from"), "the plug-in to connect again");
         }
 
+        [Fact]
+        public void RequestOfSeveralFrames_IsAnswered()
+        {
+            Assert.Equal(2, _f.Azores.Send("GET_USERS", new { padding = new string('x', 9000) }).Count());
+        }
+
         [Theory]
         [InlineData("FOO", null)]
         [InlineData("GET_TABLE_ORDERS", "not-a-guid")]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
@@ -22,6 +23,12 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
         private const int SubstringLongLogs = 10000;
 
         private System.Net.WebSockets.WebSocket _socket;
+
+        /// <summary>
+        /// Replies and stop-list syncs are sent from different threads; a socket takes one send
+        /// at a time.
+        /// </summary>
+        private readonly SemaphoreSlim _sendLock = new SemaphoreSlim(1, 1);
 
         /// <summary>
         /// A method name that MethodType does not know leaves the message's type None, so the
@@ -50,14 +57,22 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
             {
                 try
                 {
-                    var receiveResult = await _socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+                    // A message bigger than the buffer comes in several frames; they are read up to
+                    // the end of the message.
+                    var received = new MemoryStream();
+                    WebSocketReceiveResult receiveResult;
+                    do
+                    {
+                        receiveResult = await _socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+                        received.Write(buffer, 0, receiveResult.Count);
+                    } while (!receiveResult.EndOfMessage);
 
                     if (receiveResult.MessageType == WebSocketMessageType.Close)
                     {
                         break;
                     }
 
-                    string responseJson = Encoding.UTF8.GetString(buffer, 0, receiveResult.Count);
+                    string responseJson = Encoding.UTF8.GetString(received.ToArray());
                     _log.DebugInfo("responseJson is", responseJson);
                     var message = JsonConvert.DeserializeObject<ResponseMessage>(responseJson, UnknownMethodAsNone);
 
@@ -87,7 +102,15 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
             }
             
             var bytes = Encoding.UTF8.GetBytes(requestJson);
-            await _socket.SendAsync(new ArraySegment<byte>(bytes), WebSocketMessageType.Text, true, CancellationToken.None);
+            await _sendLock.WaitAsync();
+            try
+            {
+                await _socket.SendAsync(new ArraySegment<byte>(bytes), WebSocketMessageType.Text, true, CancellationToken.None);
+            }
+            finally
+            {
+                _sendLock.Release();
+            }
             _log.FinishMethod();
         }
 
