@@ -33,6 +33,7 @@ namespace Brarovo.Front.Api.PrideNix.Tests
         [Fact]
         public void PayOrder_ClosesTheOrderPaidWithItsPaymentTypeAndTipsAsDonation()
         {
+            // The donation type takes Cash and Card, in that order.
             Pay(11, Cash(240, new TipsInfo { PaymentTypeId = Ids.Card, Amount = 1550 }));
 
             var order = _f.Order(11);
@@ -103,6 +104,30 @@ namespace Brarovo.Front.Api.PrideNix.Tests
         }
 
         [Fact]
+        public void PayOrder_PartialWithTwoEntriesForOneLine_PaysBothShares()
+        {
+            var before = _f.OrderIds();
+
+            Pay(23, Cash(450), Paid((Ids.Varenyky, 2), (Ids.Varenyky, 1)));
+
+            var paid = Assert.Single(_f.OrdersAddedSince(before));
+            Assert.Equal(("Varenyky x2 = 300, Varenyky x1 = 150", 450m), (Items(paid), paid.PaidSum));
+            Assert.Equal("Varenyky x1 = 150, Chicken Kyiv x1 = 250", Items(_f.Order(23)));
+        }
+
+        [Fact]
+        public void PayOrder_PartialRepeatingOneProduct_PaysOnlyThatProduct()
+        {
+            var before = _f.OrderIds();
+
+            Pay(24, Cash(240), Paid((Ids.Borscht, 1), (Ids.Borscht, 1)));
+
+            Assert.Equal("Borscht x1 = 120", Items(Assert.Single(_f.OrdersAddedSince(before))));
+            var rest = _f.Order(24);
+            Assert.Equal(("Chicken Kyiv x1 = 250", OrderStatus.New), (Items(rest), rest.Status));
+        }
+
+        [Fact]
         public void PayOrder_OfTwoCookingPlaces_PaysEachPartWithTipsOnTheSourceOrder()
         {
             var before = _f.OrderIds();
@@ -133,6 +158,25 @@ namespace Brarovo.Front.Api.PrideNix.Tests
             var order = _f.Order(number);
             Assert.Equal(OrderStatus.Closed, order.Status);
             Assert.Single(order.Payments);
+        }
+
+        [Fact]
+        public void PayOrder_Failed_RejectsTheRequestThatWaitedOnItButNotALaterOne()
+        {
+            var id = Ids.Order(32);
+            var offset = _f.LogLength;
+            var failed = Language.EPaymentPrevException;
+
+            // No donation type takes Company credit, so adding the tips fails after both parts are paid.
+            Pay(32, Cash(330, new TipsInfo { PaymentTypeId = Ids.Credit, Amount = 1000 }),
+                whilePaying: () => new RpcMethods().PayOrder(id, Cash(330), null, "again-32"));
+            PluginFixture.WaitUntil(() => _f.LogSince(offset).Contains(failed), 10, failed);
+
+            offset = _f.LogLength;
+            new RpcMethods().PayOrder(id, Cash(330), null, "later-32");
+            var closed = string.Format(Language.EOrderStatus, id, 32);
+            PluginFixture.WaitUntil(() => _f.LogSince(offset).Contains(closed), 10, closed);
+            Assert.DoesNotContain(failed, _f.LogSince(offset));
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace Brarovo.Front.Api.PrideNix.Tests
         public static readonly Guid MainHall = Of("0001", 1), Terrace = Of("0001", 2),
             Borscht = Of("0004", 1), Chicken = Of("0004", 2), Varenyky = Of("0004", 3), Beer = Of("0004", 8),
             Lemonade = Of("0004", 9), Tips = Of("0004", 11), Bar = Of("0015", 2),
-            Cash = Of("0007", 1), Card = Of("0007", 2),
+            Cash = Of("0007", 1), Card = Of("0007", 2), Credit = Of("0007", 3),
             FlexibleDiscount = Of("0006", 1), FlexibleSurcharge = Of("0006", 2), PlatformDiscount = Of("0006", 3),
             TenPercent = Of("0006", 4), Springfield = Of("0009", 1), PlaceholderStreet = Of("0009", 11),
             MainStreet = Of("0009", 12), Courier = Of("0010", 22);

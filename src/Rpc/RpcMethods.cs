@@ -143,11 +143,15 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
                     {
                         var orderToResponse = ordersOnTable.FirstOrDefault(x => x.Id == payingOrderId.Value);
 
-                        var payingOrder = rpcOrderService.GetOrderForRpcResponse(orderToResponse);
+                        // A paying order that is no longer open on the table leaves the list empty.
+                        if (orderToResponse != null)
+                        {
+                            var payingOrder = rpcOrderService.GetOrderForRpcResponse(orderToResponse);
 
-                        var ordersList = new List<Models.Order>(1) { payingOrder };
+                            var ordersList = new List<Models.Order>(1) { payingOrder };
 
-                        ordersToSend = ordersList;
+                            ordersToSend = ordersList;
+                        }
                     }
                 });
             }
@@ -178,6 +182,11 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
                 var orderService = new OrderService(logger);
 
                 var order = PluginContext.Operations.GetOrderById(orderId);
+
+                // A failed payment stays recorded for the requests that waited on it; a request
+                // that finds no payment of the order running starts afresh.
+                if (!CurrentlyPayingOrderCache.Exists(orderId))
+                    OrderWithPaidErrorCache.Remove(orderId);
 
                 if(CurrentlyPayingOrderCache.Exists(orderId, idempotencyKey))
                 {
@@ -227,7 +236,6 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
             }
 
             CurrentlyPayingOrderCache.Remove(orderId, idempotencyKey);
-            OrderWithPaidErrorCache.Remove(orderId);
 
             _log.FinishMethod();
         }
@@ -260,6 +268,7 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
                                     Task.Delay(StreetCreationDelay).Wait();
                                     var addressDto = new AddressDto { StreetId = PluginContext.Operations.GetStreetById(guid).Id };
                                     session.ChangeDeliveryAddress(addressDto, PluginContext.Operations.GetDeliveryOrderById(deliveryOrderId));
+                                    PluginContext.Operations.SubmitChanges(session, BrarovoHelper.GetCredentials());
                                 }
                                 else
                                 {

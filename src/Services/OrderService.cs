@@ -110,8 +110,8 @@ namespace Brarovo.Front.Api.PrideNix.Services
                     isNeedChangeOrDelete = true;
                 }
 
-                // When no listed item is found in the order, nothing is submitted and
-                // isSuccessfulSubmit stays false, so the loop repeats without end.
+                // When no listed item is found in the order, there is nothing to submit and the
+                // loop ends.
                 if (isNeedChangeOrDelete)
                 {
                     isSuccessfulSubmit = BrarovoHelper.TrySubmitOrderChanges(credentials, newEditSession, out _);
@@ -122,6 +122,8 @@ namespace Brarovo.Front.Api.PrideNix.Services
                         _logger.WaitAndLog(Language.ESubmitChangesFailedMessage, ref hasWait);
                     }
                 }
+                else
+                    break;
             } while (!isSuccessfulSubmit);
         }
 
@@ -442,7 +444,7 @@ namespace Brarovo.Front.Api.PrideNix.Services
             } while (!isSuccessfulSubmit);
             if (!isOrderPayed)
             {
-                _log.DebugWarn($"Order NOT payed. Id '{order.Id}' number '{order.Number}'. Payment type '{paymentType.Name}'. Sum '{order.ResultSum}'.");
+                throw new Exception($"Order NOT payed. Id '{order.Id}' number '{order.Number}'. Payment type '{paymentType.Name}'. Sum '{order.ResultSum}'.");
             }
             _log.FinishMethod($"Order payed. Id '{order.Id}' number '{order.Number}'. Payment type '{paymentType.Name}'. Sum '{order.ResultSum}'.");
         }
@@ -451,8 +453,7 @@ namespace Brarovo.Front.Api.PrideNix.Services
         {
             _log.StartMethod();
             // Up to 10 immediate attempts with no pause between them; any exception counts as a
-            // failed attempt and is only logged, and after the tenth failure the caller decides
-            // what to do.
+            // failed attempt and is only logged, and after the tenth failure the caller throws.
             int attemptsToPay = 10;
             for (int i = 0; i < attemptsToPay; i++)
             {

@@ -66,6 +66,8 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
                     compoundItem.PrimaryComponent.Product,
                     newOrderStub,
                     compoundItemStub);
+                // A compound item is added with an amount of one; it gets the requested amount here.
+                session.ChangeOrderCookingItemAmount(itemToAdd.Amount, compoundItemStub, newOrderStub);
                 FillItemModifiersInOrder(
                     itemToAdd,
                     session,
@@ -91,8 +93,8 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
 
             foreach (var paidItem in payDetails.Items)
             {
-                // Find returns only the first group with this product. A product that appears in
-                // several modifier variants is compared against just one of them.
+                // Find returns only the first group with this product. A matched group is taken
+                // out, so each paid item is compared against a group of its own.
                 Item itemInOrder = rawOrderItems.Find(oi => oi.ProductId == paidItem.ProductId);
                 if (itemInOrder == null)
                 {
@@ -103,6 +105,8 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
                 {
                     return false;
                 }
+
+                rawOrderItems.Remove(itemInOrder);
             }
 
             return true;
@@ -197,11 +201,12 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
                     .ToList();
 
                 // Each received item consumes candidate lines in order until its amount is used
-                // up. Candidates are not removed after use, so a later received item for the same
-                // product can map to the same lines again.
+                // up. Lines it takes whole are removed, so a later received item for the same
+                // product maps only to what is left.
                 var itemsMappedWithReceivedPaidItem = GetOrderItemsMappedWithReceivedPaidItem(receivedPaidItem, possibleOrderItems);
 
                 result.AddRange(itemsMappedWithReceivedPaidItem);
+                itemsInOrder.RemoveAll(itemsMappedWithReceivedPaidItem.Contains);
             }
 
             return result;
@@ -316,18 +321,24 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
                 }
                 else if (item.Amount > receivedPaidItemAmount)
                 {
-                    // This line is partly paid. Its amount, and every modifier amount, is cut down
-                    // to what remains. For example, with 1.5 remaining and a line of 3, both
-                    // become 1.5 and the remainder drops to zero. This changes the Item object,
-                    // not the order.
-                    item.Amount = receivedPaidItemAmount;
+                    // This line is partly paid. A copy of it takes what remains to be paid, with
+                    // the same share of the line's sum and of every modifier's amount and sum; the
+                    // line keeps the rest. For example, with 1.5 remaining and a line of 3, the
+                    // copy gets 1.5 and half of each, and the remainder drops to zero. This changes
+                    // the Item objects, not the order.
+                    var paidShare = receivedPaidItemAmount / item.Amount;
+                    var paidItem = new Item(item.ItemId, item.ProductId, item.Name, item.Size, item.Price, item.ResultSum * paidShare, receivedPaidItemAmount,
+                        item.Modifiers.Select(m => new ItemModifier(m.ProductId, m.Name, m.Price, m.Amount * paidShare, m.ResultSum * paidShare, m.GroupId)).ToList(), item.Guest);
+                    item.Amount -= paidItem.Amount;
+                    item.ResultSum -= paidItem.ResultSum;
                     foreach (var modifier in item.Modifiers)
                     {
-                        modifier.Amount = receivedPaidItemAmount;
+                        modifier.Amount -= modifier.Amount * paidShare;
+                        modifier.ResultSum -= modifier.ResultSum * paidShare;
                     }
 
-                    electedOrderItems.Add(item);
-                    receivedPaidItemAmount -= item.Amount;
+                    electedOrderItems.Add(paidItem);
+                    receivedPaidItemAmount -= paidItem.Amount;
                 }
             }
 

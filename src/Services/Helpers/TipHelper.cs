@@ -30,9 +30,8 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
             // if none fits the order, payment stops with an error.
             var paymentType = PluginContext.Operations.GetPaymentTypeById(paymentInfo.PaymentTypeId);
             var donationType = PluginContext.Operations.GetDonationTypesCompatibleWith(order).FirstOrDefault(d => d.PaymentTypes.Any(pt => pt.Id == paymentInfo.Tips.PaymentTypeId)) ?? throw new Exception(Language.ETipsPaymentType);
-            // Uses the first payment type of the matched donation type, which may differ from the
-            // tips payment type that matched.
-            var tipsPaymentType = donationType.PaymentTypes.FirstOrDefault();
+            // The tip is booked under the tips payment type the request named.
+            var tipsPaymentType = donationType.PaymentTypes.FirstOrDefault(pt => pt.Id == paymentInfo.Tips.PaymentTypeId);
             PluginContext.Operations.AddDonation(order, donationType, tipsPaymentType, null, true, GetTipsAmount(paymentInfo), credentials);
         }
 
