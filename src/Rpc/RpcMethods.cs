@@ -70,7 +70,7 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
 
             try
             {
-                string path = GetLogsPatch();
+                string path = GetLogsPath();
                 using (FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 using (StreamReader reader = new StreamReader(fileStream))
                 {
@@ -90,17 +90,17 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
         /// <summary>
         /// Возвращает путь к логам за текущий день
         /// </summary>
-        private string GetLogsPatch()
+        private string GetLogsPath()
         {
             var configsDirectoryPath = PluginContext.Integration.GetConfigsDirectoryPath();
-            var namePlugin = Path.GetFileName(configsDirectoryPath);
+            var pluginName = Path.GetFileName(configsDirectoryPath);
             _log.DebugInfo("configsDirectoryPath is", configsDirectoryPath);
             var operationsPluginsDirectoryPath = Path.GetFullPath(Path.Combine(configsDirectoryPath, @"..\..\"));
-            var patch = "plugin-" + namePlugin;
-            _log.DebugInfo("namePlugin is", patch);
-            var logsPatch = Path.Combine(operationsPluginsDirectoryPath, "Logs", patch + ".log");
-            _log.DebugInfo("logsPatch is", logsPatch);
-            return logsPatch;
+            var logFileName = "plugin-" + pluginName;
+            _log.DebugInfo("namePlugin is", logFileName);
+            var logsPath = Path.Combine(operationsPluginsDirectoryPath, "Logs", logFileName + ".log");
+            _log.DebugInfo("logsPatch is", logsPath);
+            return logsPath;
         }
 
         /// <summary>
@@ -262,11 +262,11 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
                             {
                                 if (deliveryOrder.Address.Street.Name == PluginConfigSettings.DefaultBrarovoStreet)
                                 {
-                                    var guid = Guid.NewGuid();
+                                    var streetId = Guid.NewGuid();
                                     
-                                    PluginContext.Operations.CreateStreet(guid, street, city, BrarovoHelper.GetCredentials());
+                                    PluginContext.Operations.CreateStreet(streetId, street, city, BrarovoHelper.GetCredentials());
                                     Task.Delay(StreetCreationDelay).Wait();
-                                    var addressDto = new AddressDto { StreetId = PluginContext.Operations.GetStreetById(guid).Id };
+                                    var addressDto = new AddressDto { StreetId = PluginContext.Operations.GetStreetById(streetId).Id };
                                     session.ChangeDeliveryAddress(addressDto, PluginContext.Operations.GetDeliveryOrderById(deliveryOrderId));
                                     PluginContext.Operations.SubmitChanges(session, BrarovoHelper.GetCredentials());
                                 }

@@ -78,8 +78,8 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
 
                     _log.DebugInfo($"Received message: {message.Type}");
                     var rpcRequest = await HandleMessageAsync(message, rpcMethods);
-                    var responseToChoice = JsonConvert.SerializeObject(rpcRequest);
-                    await Send(responseToChoice);
+                    var replyJson = JsonConvert.SerializeObject(rpcRequest);
+                    await Send(replyJson);
 
                     _log.FinishMethod();
                 }

@@ -25,12 +25,12 @@ namespace Brarovo.Front.Api.PrideNix.WebSocket
         private CancellationToken cancelToken;
         private readonly ILog _log = PluginContext.Log;
 
-        public WebSocketService(RpcService rpcManager)
+        public WebSocketService(RpcService rpcService)
         {
             webSocketUri = new Uri(PluginConfigSettings.WebSocketAddress);
             authHeaderName = PluginConfigSettings.AuthHeaderName;
             authHeaderValue = PluginConfigSettings.AuthHeaderValue;
-            Connected += rpcManager.Start;
+            Connected += rpcService.Start;
             Disconnected += StopWebSocket;
         }
 
@@ -194,7 +194,7 @@ namespace Brarovo.Front.Api.PrideNix.WebSocket
         {
             _log.StartMethod();
             // The flag makes Connected fire only on a change from disconnected to connected, so
-            // rpcManager.Start runs once per successful connection and not again while the socket
+            // rpcService.Start runs once per successful connection and not again while the socket
             // stays open.
             if (isPreviousConnected) return;
             isPreviousConnected = true;

@@ -65,8 +65,7 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
         }
 
         /// <summary>
-        /// Lists active products whose price can be set when ordered; the loop variable is named
-        /// discount but holds products.
+        /// Lists active products whose price can be set when ordered.
         /// </summary>
         public static string GetOpenPriceProductsInfo()
         {
@@ -74,10 +73,10 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
             var builder = new StringBuilder();
             builder.AppendLine("\n---------------------");
             builder.AppendLine("Dishes with free price:");
-            var discounts = PluginContext.Operations.GetActiveProducts()
+            var products = PluginContext.Operations.GetActiveProducts()
                     .Where(x => x.CanSetOpenPrice).ToList();
-            foreach (var discount in discounts)
-                builder.Append("Product name: ").Append(discount.Name).Append(". Id: ").Append(discount.Id).AppendLine();
+            foreach (var product in products)
+                builder.Append("Product name: ").Append(product.Name).Append(". Id: ").Append(product.Id).AppendLine();
             builder.AppendLine("---------------------");
             _log.FinishMethod();
             return builder.ToString();
