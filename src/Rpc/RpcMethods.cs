@@ -116,12 +116,10 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
             {
                 await Task.Run(() =>
                 {
-                    const int closedOrderStatus = 2;
-
                     var waitListOrders = PluginContext.Operations.GetReserves().Where(x => x.Status != ReserveStatus.Started).Select(x => x.Order);
 
                     var notClosedOrders = PluginContext.Operations.GetOrders(false)
-                                                       .Where(order => (int) order.Status < closedOrderStatus)
+                                                       .Where(order => order.Status < OrderStatus.Closed)
                                                        .Except(waitListOrders);
 
                     if (tableId == null)

@@ -7,7 +7,7 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
     {
         public static void ShowUiNotification(string message)
         {
-            PluginContext.Operations.AddErrorMessage(message, "JalviLio plugin");
+            PluginContext.Operations.AddErrorMessage(message, PluginConfigSettings.PluginName);
         }
 
         /// <summary>
