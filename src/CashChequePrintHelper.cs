@@ -41,9 +41,7 @@ namespace Brarovo.Front.Api.PrideNix
                     return cashCheque;
                 }
 
-                var afterCheque = FillChequeAdditionalData(paymentCustomerDetails);
-
-                cashCheque.AfterCheque = afterCheque;
+                cashCheque.AfterCheque = FillChequeAdditionalData(paymentCustomerDetails);
 
                 return cashCheque;
             }

@@ -146,9 +146,7 @@ namespace Brarovo.Front.Api.PrideNix.Rpc
                         {
                             var payingOrder = rpcOrderService.GetOrderForRpcResponse(orderToResponse);
 
-                            var ordersList = new List<Models.Order>(1) { payingOrder };
-
-                            ordersToSend = ordersList;
+                            ordersToSend = new List<Models.Order>(1) { payingOrder };
                         }
                     }
                 });

@@ -272,7 +272,7 @@ namespace Brarovo.Front.Api.PrideNix.Services
             // product for another guest is never taken.
             var orderItem = sourceOrder.Items
                 .FirstOrDefault(i => i is IOrderProductItem productOrderItem
-                && (productOrderItem).Product.Id == product.Id
+                && productOrderItem.Product.Id == product.Id
                 && productOrderItem.Guest.Id == itemToAdd.Guest.Id
                 && i.Id == itemToAdd.ItemId)
                 as IOrderProductItem;

@@ -127,7 +127,7 @@ namespace Brarovo.Front.Api.PrideNix.WebSocket
         private void StartExecuteTasks()
         {
             _log.StartMethod("Start CheckConnection");
-            var task = Task.Run(async () =>
+            Task.Run(async () =>
             {
                 while (true)
                 {

@@ -41,8 +41,7 @@ namespace Brarovo.Front.Api.PrideNix.Services.Caches
         /// </summary>
         public static Guid? GetOrderIdByTableId(Guid tableId)
         {
-            var res = _orders.FirstOrDefault(o => o.TableIds.Any(t => t == tableId))?.OrderId;
-            return res;
+            return _orders.FirstOrDefault(o => o.TableIds.Any(t => t == tableId))?.OrderId;
         }
 
         /// <summary>

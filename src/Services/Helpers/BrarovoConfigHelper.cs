@@ -24,7 +24,7 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
             var configPath = Path.GetDirectoryName(Path.GetDirectoryName(configDir)) + @"\config.xml";
             var lines = File.ReadAllLines(configPath);
             // Only the first line containing the setting name is checked and changed.
-            var index = Array.FindIndex<string>(lines, (x) => x.Contains("joinDuplicateRowsInOrder"));
+            var index = Array.FindIndex(lines, x => x.Contains("joinDuplicateRowsInOrder"));
             if (index < 0)
                 return false;
             if (lines[index].Contains("true"))

@@ -101,7 +101,7 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
                     return false;
                 }
 
-                if ((decimal)paidItem.Amount != itemInOrder.Amount)
+                if (paidItem.Amount != itemInOrder.Amount)
                 {
                     return false;
                 }
@@ -123,7 +123,7 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
             // modifiers are not rejected.
             return payDetails.Items.All(paidItem => orderItems.Any(orderItem =>
                 orderItem.ProductId == paidItem.ProductId
-                && orderItem.Amount >= (decimal)paidItem.Amount
+                && orderItem.Amount >= paidItem.Amount
                 && orderItem.Modifiers.All(orderItemModifier => paidItem.Modifiers.Any(paidItemModifier => paidItemModifier.ProductId == orderItemModifier.ProductId))));
         }
 
@@ -232,7 +232,7 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
                 // The stub is cast to its runtime type through dynamic so the overload of
                 // AddOrderModifierItem for that stub kind is chosen at run time. The modifier
                 // amount is cut to an int, so fractional amounts are truncated.
-                session.AddOrderModifierItem((int)modifier.Amount, product, group, orderStub, (dynamic)Convert.ChangeType(itemStub, itemStub.GetType()));
+                session.AddOrderModifierItem((int)modifier.Amount, product, group, orderStub, (dynamic)itemStub);
             }
         }
 
@@ -259,9 +259,6 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
                 {
                     // Only the common modifiers of a compound item are taken. Price and sum come
                     // from the primary component, while the amount comes from the compound item.
-                    var resultModifiers = compoundItem.CommonModifiers.Where(x => !x.Deleted).ToList();
-                    var modifiersWithoutAssignedModifiers = new List<IOrderModifierItem>();
-                    modifiersWithoutAssignedModifiers.AddRange(resultModifiers);
                     return new Item(
                         compoundItem.Id,
                         compoundItem.PrimaryComponent.Product.Id,
@@ -270,7 +267,7 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
                         compoundItem.PrimaryComponent.Price,
                         compoundItem.PrimaryComponent.ResultSum,
                         compoundItem.Amount,
-                        new List<ItemModifier>(modifiersWithoutAssignedModifiers.Select(CreateModifier)),
+                        new List<ItemModifier>(compoundItem.CommonModifiers.Where(x => !x.Deleted).Select(CreateModifier)),
                         compoundItem.Guest);
                 }
 

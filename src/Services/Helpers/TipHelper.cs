@@ -52,8 +52,8 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
                 throw new Exception(Language.ETipsSurchargeOrDish);
             }
             // One dish for the first guest, priced at the tip amount, so the dish must allow an
-            // open price; the course cast is kept as given.
-            PluginContext.Operations.AddOrderProductItem(1, dish, order, order.Guests.First(), null, credentials, ((OrderItemCourse)(-1)), GetTipsAmount(paymentInfo));
+            // open price.
+            PluginContext.Operations.AddOrderProductItem(1, dish, order, order.Guests.First(), null, credentials, (OrderItemCourse)(-1), GetTipsAmount(paymentInfo));
         }
 
         /// <summary>
@@ -76,8 +76,7 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
         public static bool IsTipPaymentTypeUnknown(PaymentInfo paymentInfo)
         {
             // A missing id counts as unknown, the same as Guid.Empty.
-            var res = paymentInfo.Tips.PaymentTypeId?.Equals(Guid.Empty);
-            return res ?? true;
+            return paymentInfo.Tips.PaymentTypeId?.Equals(Guid.Empty) ?? true;
         }
         #endregion
     }
