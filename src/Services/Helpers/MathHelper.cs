@@ -10,9 +10,9 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
         /// Converts minor units to whole units. For example, 12345 becomes 123.45. The cast to
         /// decimal comes first so the division is not integer division.
         /// </summary>
-        public static decimal ConvertToDecimal(int decimalNotation)
+        public static decimal ConvertToDecimal(int minorUnits)
         {
-            return (decimal)decimalNotation / 100;
+            return (decimal)minorUnits / 100;
         }
 
         /// <summary>

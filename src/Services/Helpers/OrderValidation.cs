@@ -31,11 +31,11 @@ namespace Brarovo.Front.Api.PrideNix.Services.Helpers
             }
 
             // сверяем полную стоимость заказа со стоимостью, которая придет с Оплатой (paymentInfo.PaymentAmount)
-            var orderCost = MathHelper.ConvertToDecimal(paymentInfo.PaymentAmount);
-            if (orderCost > order.ResultSum)
+            var paymentAmount = MathHelper.ConvertToDecimal(paymentInfo.PaymentAmount);
+            if (paymentAmount > order.ResultSum)
             {
                 throw new UserDefinedException(string.Format(Language.EOrderSum, order.Id, order.Number,
-                    order.ResultSum, orderCost));
+                    order.ResultSum, paymentAmount));
             }
         }
     }
